@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using Plugin.App.Models;
+
+namespace Plugin.App.Extensions
+{
+    public static class QueueExtension
+    {
+        public static void RemoveByOrderNumber(this Queue<PlatformContent> originalQueue, string orderNumber)
+        {
+            var count = originalQueue.Count;
+            for (var i=0; i < count; i++)
+            {
+                var orderNum = originalQueue.Dequeue();
+                if (!orderNum.OrderNumber.Equals(orderNumber))
+                {
+                    originalQueue.Enqueue(orderNum);
+                }
+            }
+        }
+    }
+}
