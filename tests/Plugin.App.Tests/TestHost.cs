@@ -1,8 +1,11 @@
-using System;
+using System.Collections.Generic;
 using System.IO;
+using Client.IssueArea;
 using LazyCache;
 using LazyCache.Providers;
 using Microsoft.Extensions.Caching.Memory;
+using Plugin.App.Models;
+using Plugin.App.Services;
 using Plugin.App.Services.Configs;
 using Resto.Front.Api.InMemory;
 using Serilog;
@@ -22,5 +25,23 @@ namespace Plugin.App.Tests
         /// </summary>
         public static IssueAreaConfigurationService NewConfigService(InMemoryFront front) =>
             new(front, new CachingService(new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions()))), Log.Logger);
+
+        /// <summary>
+        /// Сервис настроек, в которых сохранены заданные вручную адреса платформ
+        /// </summary>
+        public static IssueAreaConfigurationService NewConfigService(InMemoryFront front, params string[] manualIps)
+        {
+            var service = NewConfigService(front);
+            service.Save(new IssueAreaConfig
+            {
+                HallEnabled = true, DeliveryEnabled = true, ManualIps = new List<string>(manualIps), AutoIps = new List<string>()
+            });
+            return service;
+        }
+
+        public static CommunicationService NewCommunication() => new(new PlatformClient(Log.Logger), Log.Logger);
+
+        public static ReserveManagementService NewReserveService(InMemoryFront front, IssueAreaConfigurationService config) =>
+            new(config, NewCommunication(), new OrderCloseService(front, null, Log.Logger), front, Log.Logger);
     }
 }
