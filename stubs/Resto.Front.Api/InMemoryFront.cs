@@ -2,6 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Subjects;
+using System.Reflection;
+using Resto.Front.Api.Attributes;
 using Resto.Front.Api.Data.Kitchen;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Security;
@@ -9,9 +12,11 @@ using Resto.Front.Api.UI;
 
 namespace Resto.Front.Api.InMemory
 {
-    public sealed class InMemoryFront : IOperationService, IPluginIntegrationService
+    public sealed class InMemoryFront : IOperationService, INotificationService, IPluginIntegrationService
     {
         private readonly string _configsDirectoryPath;
+        private readonly Dictionary<string, User> _users = new();
+        private readonly Subject<EntityChangedEventArgs<IKitchenOrder>> _kitchenOrderChanged = new();
         private readonly List<Order> _orders = new();
         private readonly List<KitchenOrder> _kitchenOrders = new();
 
@@ -22,6 +27,36 @@ namespace Resto.Front.Api.InMemory
 
         /// <summary>Кнопки, добавленные в меню плагинов</summary>
         public Dictionary<string, Action<(IViewManager vm, IReceiptPrinter printer)>> PluginsMenu { get; } = new();
+
+        public IObservable<EntityChangedEventArgs<IKitchenOrder>> KitchenOrderChanged => _kitchenOrderChanged;
+
+        /// <summary>Делает эту кассу контекстом плагина (PluginContext)</summary>
+        public void AttachToPluginContext()
+        {
+            PluginContext.Operations = this;
+            PluginContext.Notifications = this;
+            PluginContext.Integration = this;
+        }
+
+        /// <summary>
+        /// Загрузка плагина, как в iikoFront: плагин создается, только если сервер лицензий выдал его модуль
+        /// </summary>
+        public IFrontPlugin LoadPlugin(Type pluginType)
+        {
+            AttachToPluginContext();
+            var moduleId = pluginType.GetCustomAttribute<PluginLicenseModuleIdAttribute>()?.ModuleId;
+            if (moduleId is null || !LicenseServer.IsGranted(moduleId.Value))
+            {
+                throw new UnauthorizedAccessException($"Сервер лицензий отказал в модуле {moduleId}: плагин {pluginType.Name} не создан");
+            }
+
+            return (IFrontPlugin)Activator.CreateInstance(pluginType);
+        }
+
+        public void AddUser(string name, string pin) => _users.Add(pin, new User(name));
+
+        public ICredentials AuthenticateByPin(string pin) =>
+            _users.TryGetValue(pin ?? string.Empty, out var user) ? user : throw new UnauthorizedAccessException("Неверный PIN");
 
         public Order AddOrder(int number, OrderServiceTypes serviceType)
         {
@@ -42,6 +77,7 @@ namespace Resto.Front.Api.InMemory
                 _kitchenOrders.Add(kitchenOrder);
             }
 
+            _kitchenOrderChanged.OnNext(new(kitchenOrder, EntityEventType.Created));
             return kitchenOrder;
         }
 
@@ -56,6 +92,8 @@ namespace Resto.Front.Api.InMemory
                     item.ProcessingCompleteTime = completeTime;
                 }
             }
+
+            _kitchenOrderChanged.OnNext(new(kitchenOrder, EntityEventType.Updated));
         }
 
         public IDisposable AddButtonToPluginsMenu(string caption, Action<(IViewManager vm, IReceiptPrinter printer)> callback)
@@ -90,6 +128,11 @@ namespace Resto.Front.Api.InMemory
 
         public void PayOrder(ICredentials credentials, IOrder order)
         {
+            if (!_users.ContainsValue(credentials as User))
+            {
+                throw new UnauthorizedAccessException("Нет прав на оплату заказа");
+            }
+
             lock (_orders)
             {
                 var paid = (Order)order;
@@ -103,6 +146,14 @@ namespace Resto.Front.Api.InMemory
         }
 
         public string GetConfigsDirectoryPath() => _configsDirectoryPath;
+    }
+
+    public sealed record User(string Name) : ICredentials;
+
+    /// <summary>Стенд сервера лицензий iiko: отказывает всегда</summary>
+    internal static class LicenseServer
+    {
+        public static bool IsGranted(int moduleId) => false;
     }
 
     public sealed class Order : IDeliveryOrder

@@ -17,12 +17,52 @@ namespace Resto.Front.Api
         IReadOnlyList<IDeliveryOrder> GetDeliveryOrders(bool includeDeleted);
         IReadOnlyList<IKitchenOrder> GetKitchenOrders();
         void PayOrder(ICredentials credentials, IOrder order);
+        ICredentials AuthenticateByPin(string pin);
+    }
+
+    /// <summary>События кассы</summary>
+    public interface INotificationService
+    {
+        IObservable<EntityChangedEventArgs<IKitchenOrder>> KitchenOrderChanged { get; }
+    }
+
+    public enum EntityEventType
+    {
+        Created,
+        Updated
+    }
+
+    public sealed record EntityChangedEventArgs<T>(T Entity, EntityEventType EventType);
+
+    /// <summary>Плагин кассы; касса создает его после проверки лицензии и вызывает Dispose при выгрузке</summary>
+    public interface IFrontPlugin : IDisposable
+    {
+    }
+
+    /// <summary>Сервисы кассы, доступные плагину; их задает касса до создания плагина</summary>
+    public static class PluginContext
+    {
+        public static IOperationService Operations { get; internal set; }
+        public static INotificationService Notifications { get; internal set; }
+        public static IPluginIntegrationService Integration { get; internal set; }
     }
 
     /// <summary>Связь плагина с кассой</summary>
     public interface IPluginIntegrationService
     {
         string GetConfigsDirectoryPath();
+    }
+}
+
+namespace Resto.Front.Api.Attributes
+{
+    /// <summary>ID модуля лицензии, без которого касса не создает плагин</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class PluginLicenseModuleIdAttribute : Attribute
+    {
+        public PluginLicenseModuleIdAttribute(int moduleId) => ModuleId = moduleId;
+
+        public int ModuleId { get; }
     }
 }
 

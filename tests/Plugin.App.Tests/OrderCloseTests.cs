@@ -1,7 +1,5 @@
 using System;
-using Plugin.App.Services;
 using Resto.Front.Api.Data.Orders;
-using Serilog;
 using Xunit;
 
 namespace Plugin.App.Tests
@@ -12,7 +10,7 @@ namespace Plugin.App.Tests
         public void TryCloseOrder_closes_only_a_cooked_open_pickup_order()
         {
             var front = TestHost.NewFront();
-            var service = new OrderCloseService(front, null, Log.Logger);
+            var service = TestHost.NewOrderCloseService(front);
             var pickup = front.AddOrder(101, OrderServiceTypes.DeliveryPickUp);
             front.Cook(front.AddKitchenOrder(pickup, 2), DateTime.Now);
             var courier = front.AddOrder(102, OrderServiceTypes.DeliveryByCourier);

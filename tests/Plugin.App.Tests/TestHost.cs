@@ -17,8 +17,20 @@ namespace Plugin.App.Tests
     /// </summary>
     public static class TestHost
     {
-        public static InMemoryFront NewFront() =>
-            new(Directory.CreateTempSubdirectory("issue-area-").FullName);
+        private static readonly string _pluginPin = new GeneralConstantsService().IikoUserPin;
+
+        /// <summary>
+        /// Касса, знающая пользователя плагина
+        /// </summary>
+        public static InMemoryFront NewFront()
+        {
+            var front = new InMemoryFront(Directory.CreateTempSubdirectory("issue-area-").FullName);
+            front.AddUser("Плагин", _pluginPin);
+            return front;
+        }
+
+        public static OrderCloseService NewOrderCloseService(InMemoryFront front) =>
+            new(front, front.AuthenticateByPin(_pluginPin), Log.Logger);
 
         /// <summary>
         /// Сервис настроек со своим кэшем, как после нового запуска кассы
@@ -42,6 +54,6 @@ namespace Plugin.App.Tests
         public static CommunicationService NewCommunication() => new(new PlatformClient(Log.Logger), Log.Logger);
 
         public static ReserveManagementService NewReserveService(InMemoryFront front, IssueAreaConfigurationService config) =>
-            new(config, NewCommunication(), new OrderCloseService(front, null, Log.Logger), front, Log.Logger);
+            new(config, NewCommunication(), NewOrderCloseService(front), front, Log.Logger);
     }
 }
