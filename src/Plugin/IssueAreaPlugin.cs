@@ -13,6 +13,12 @@ using Plugin.Sdk.Services;
 using Resto.Front.Api;
 using Resto.Front.Api.Attributes;
 using Serilog;
+#if NET48
+using Plugin.App.Wpf.ViewModels;
+using Plugin.App.Wpf.Views;
+using Plugin.Sdk.Wpf.Services;
+using ReactiveUI;
+#endif
 
 namespace Plugin.App
 {
@@ -50,6 +56,11 @@ namespace Plugin.App
                 .SingleInstance();
             builder.RegisterType<IssueAreaConfigurationService>().As<BaseConfigurationService<IssueAreaConfig>>().SingleInstance();
             builder.RegisterType<PlatformClient>().As<IPlatformClient>().SingleInstance();
+#if NET48
+            builder.RegisterType<IssueAreaResourceService>().As<ResourceService>().SingleInstance();
+            builder.RegisterType<IssueAreaConfiguratorViewModel>();
+            builder.RegisterType<IssueAreaConfiguratorView>().As<IViewFor<IssueAreaConfiguratorViewModel>>();
+#endif
             precreationTypes.ForEach(t => builder.RegisterType(t).SingleInstance());
             _container = builder.Build();
 

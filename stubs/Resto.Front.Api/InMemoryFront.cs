@@ -53,10 +53,13 @@ namespace Resto.Front.Api.InMemory
             return (IFrontPlugin)Activator.CreateInstance(pluginType);
         }
 
-        public void AddUser(string name, string pin) => _users.Add(pin, new User(name));
+        public void AddUser(string name, string pin, params string[] permissions) => _users.Add(pin, new User(name, permissions));
 
         public ICredentials AuthenticateByPin(string pin) =>
             _users.TryGetValue(pin ?? string.Empty, out var user) ? user : throw new UnauthorizedAccessException("Неверный PIN");
+
+        public bool CheckPermission(ICredentials credentials, string permissionCode) =>
+            credentials is User user && _users.ContainsValue(user) && user.Permissions.Contains(permissionCode);
 
         public Order AddOrder(int number, OrderServiceTypes serviceType)
         {
@@ -148,7 +151,7 @@ namespace Resto.Front.Api.InMemory
         public string GetConfigsDirectoryPath() => _configsDirectoryPath;
     }
 
-    public sealed record User(string Name) : ICredentials;
+    public sealed record User(string Name, string[] Permissions) : ICredentials;
 
     /// <summary>Стенд сервера лицензий iiko: отказывает всегда</summary>
     internal static class LicenseServer

@@ -18,6 +18,7 @@ namespace Resto.Front.Api
         IReadOnlyList<IKitchenOrder> GetKitchenOrders();
         void PayOrder(ICredentials credentials, IOrder order);
         ICredentials AuthenticateByPin(string pin);
+        bool CheckPermission(ICredentials credentials, string permissionCode);
     }
 
     /// <summary>События кассы</summary>
@@ -79,6 +80,8 @@ namespace Resto.Front.Api.UI
     /// <summary>Менеджер окон кассы</summary>
     public interface IViewManager
     {
+        /// <summary>Спрашивает PIN; null, если пользователь отказался</summary>
+        string ShowPinDialog(string title);
     }
 
     /// <summary>Принтер чеков</summary>

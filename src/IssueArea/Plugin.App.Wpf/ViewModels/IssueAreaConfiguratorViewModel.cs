@@ -6,6 +6,7 @@ using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using DynamicData.Binding;
 using Plugin.App.Interfaces;
@@ -14,7 +15,7 @@ using Plugin.Sdk.Services;
 using Plugin.Sdk.Wpf.Interfaces;
 using Plugin.Sdk.Wpf.ViewModels;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using Resto.Front.Api.UI;
 using Serilog;
 using Splat;
@@ -24,7 +25,7 @@ using System.Windows.Threading;
 
 namespace Plugin.App.Wpf.ViewModels
 {
-    public class IssueAreaConfiguratorViewModel : ReactiveObject, IRoutableViewModel, IEnableLogger
+    public partial class IssueAreaConfiguratorViewModel : ReactiveObject, IRoutableViewModel, IEnableLogger
     {
         #region Constructors
 
@@ -104,7 +105,7 @@ namespace Plugin.App.Wpf.ViewModels
                 {
                     if (enabled)
                     {
-                        FindAvailableIpsCommand.Execute().RunAsync();
+                        FindAvailableIpsCommand.Execute().RunAsync(CancellationToken.None);
                     }
                 });
         }
@@ -117,22 +118,22 @@ namespace Plugin.App.Wpf.ViewModels
         /// Ручной выбор адреса
         /// </summary>
         [Reactive]
-        public string ManualIp { get; set; }
+        public partial string ManualIp { get; set; }
 
         [Reactive] 
-        public ObservableCollection<string> ManualIpCollection { get; set; }
+        public partial ObservableCollection<string> ManualIpCollection { get; set; }
 
         [Reactive] 
-        public ObservableCollection<string> AutoIpCollection { get; set; }
+        public partial ObservableCollection<string> AutoIpCollection { get; set; }
 
         [Reactive] 
-        public bool AutoIpsEnabled { get; set; } = false;
+        public partial bool AutoIpsEnabled { get; set; }
 
         [Reactive] 
-        public bool HallEnabled { get; set; } = false;
+        public partial bool HallEnabled { get; set; }
         
         [Reactive]
-        public bool DeliveryEnabled { get; set; } = false;
+        public partial bool DeliveryEnabled { get; set; }
 
         #endregion
         
