@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Disposables;
 using System.Reactive.Subjects;
 using System.Reflection;
 using Resto.Front.Api.Attributes;
@@ -102,7 +103,7 @@ namespace Resto.Front.Api.InMemory
         public IDisposable AddButtonToPluginsMenu(string caption, Action<(IViewManager vm, IReceiptPrinter printer)> callback)
         {
             PluginsMenu.Add(caption, callback);
-            return new Subscription(() => PluginsMenu.Remove(caption));
+            return Disposable.Create(() => PluginsMenu.Remove(caption));
         }
 
         public IReadOnlyList<IOrder> GetOrders()
@@ -191,14 +192,5 @@ namespace Resto.Front.Api.InMemory
     {
         public KitchenOrderItemProcessingStatus ProcessingStatus { get; internal set; } = KitchenOrderItemProcessingStatus.Processing;
         public DateTime? ProcessingCompleteTime { get; internal set; }
-    }
-
-    internal sealed class Subscription : IDisposable
-    {
-        private readonly Action _dispose;
-
-        public Subscription(Action dispose) => _dispose = dispose;
-
-        public void Dispose() => _dispose();
     }
 }
