@@ -88,6 +88,8 @@ namespace Plugin.App.Tests
             reserve.SetReserve("401", "401");
             Assert.Equal(("401", Yellow), (device.OrderNumber, device.Color));
 
+            var withoutKitchenOrder = front.AddOrder(400, OrderServiceTypes.Common);
+            reserve.SetReserve("400", "400");
             reserve.SetReserve("402", "402");
             reserve.SetReserve("402", "402");
             reserve.RefreshReserves();
@@ -97,9 +99,27 @@ namespace Plugin.App.Tests
             reserve.RefreshReserves();
             Assert.Equal(("402", Yellow), (device.OrderNumber, device.Color));
 
+            front.AddKitchenOrder(withoutKitchenOrder, 1);
+            communication.ClearPlatform(ip);
+            reserve.RefreshReserves();
+            Assert.Equal("400", device.OrderNumber);
+
             communication.ClearPlatform(ip);
             reserve.RefreshReserves();
             Assert.Equal(string.Empty, device.OrderNumber);
+        }
+
+        [Fact]
+        public void Reserve_puts_again_an_order_on_its_activated_platform_unknown_since_a_restart()
+        {
+            using var device = new PlatformDevice("127.0.0.42");
+            var front = TestHost.NewFront();
+            device.OrderNumber = "403";
+            device.Activate();
+
+            TestHost.NewReserveService(front, TestHost.NewConfigService(front, "127.0.0.42")).SetReserve("403", "403");
+
+            Assert.Equal(("403", Yellow), (device.OrderNumber, device.Color));
         }
 
         [Fact]

@@ -97,9 +97,9 @@ namespace Plugin.App.Services
                     // если данные по текущему заказу уже лежат на платформе (т.е. платформа уже "обработана") - отменяем установку резерва
                     if (instance.OrderNumber == orderNumber)
                     {
-                        // если платформа включена и время активации нового и старого состояния отличается - обновляем резерв
+                        // если платформа включена и время активации нового и старого состояния отличается (или старое не записано) - обновляем резерв
                         if (instance.State == PlatformState.Activated &&
-                            instance.LastActivation != _lastActivationTimes[ip])
+                            (!_lastActivationTimes.TryGetValue(ip, out var lastActivation) || instance.LastActivation != lastActivation))
                         {
                             firstAvailableIp = ip;
                             firstAvailableInstance = instance;
@@ -317,6 +317,7 @@ namespace Plugin.App.Services
                             _logger.Information(
                                 "После приготовления всех позиций заказа {OrderNumber} его в течении 3 минут не поставили на платформу, заказ удален из очереди. Текущая очередь: {Queue}",
                                 platform.OrderNumber, _queue.Select(x => x.OrderNumber));
+                            continue;
                         } 
                         // если после приготовления всех позиций заказа еще не прошло 3 минут - платформу оставляем в покое и ждем ее установки на кухнее
                         else
@@ -325,6 +326,9 @@ namespace Plugin.App.Services
                         }
                     }
                 }
+
+                // если заказа или его позиций на кухне нет - переносим его в конец очереди, чтобы не задерживать заказы за ним
+                _queue.Enqueue(_queue.Dequeue());
             }
 
             return null;
