@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Client.IssueArea.Interfaces;
 using Client.IssueArea.Models;
 using Plugin.App.Interfaces;
+using Plugin.App.Models;
 using RestSharp;
 using Serilog;
 
@@ -30,16 +31,13 @@ namespace Plugin.App.Services
 
             if (response.ErrorException != null && extendedLogging)
             {
-                if (response.ErrorException?.GetType() != typeof(TaskCanceledException))
+                if (response.ErrorException.GetType() != typeof(TaskCanceledException))
                 {
                     _logger.Error(
                         "Запрос на получение статуса платформы {IPAddress} вернул ошибку. ErrorMessage: {ErrorMessage}",
                         ipAddress, response.ErrorMessage);
                 }
             }
-
-            if (response.Data == null)
-                return null;
 
             return response.Data;
         }
@@ -50,7 +48,7 @@ namespace Plugin.App.Services
             var response = _client.SetInfo(ipAddress, platformInfo);
             if (response.ErrorException != null)
             {
-                if (response.ErrorException?.GetType() != typeof(TaskCanceledException))
+                if (response.ErrorException.GetType() != typeof(TaskCanceledException))
                 {
                     _logger.Error(
                         "Запрос на установку данных на платформе {IPAddress} вернул ошибку. ErrorMessage: {ErrorMessage}",
@@ -68,11 +66,11 @@ namespace Plugin.App.Services
         /// <inheritdoc />
         public void ClearPlatform(IPAddress ipAddress)
         {
-            var platformEmpty = new PlatformParam(string.Empty, string.Empty, 0, 0);
+            var platformEmpty = new PlatformParam(string.Empty, string.Empty, PlatformColor.None, 0);
             var response = _client.SetInfo(ipAddress, platformEmpty);
             if(response.ErrorException!=null)
             {
-                if (response.ErrorException?.GetType() != typeof(TaskCanceledException))
+                if (response.ErrorException.GetType() != typeof(TaskCanceledException))
                 {
                     _logger.Error("Запрос на очистку данных с платформы {IPAddress} вернул ошибку. ErrorMessage: {ErrorMessage}",
                         ipAddress,response.ErrorMessage);
