@@ -11,10 +11,10 @@ namespace Plugin.App.Extensions
             var count = originalQueue.Count;
             for (var i=0; i < count; i++)
             {
-                var orderNum = originalQueue.Dequeue();
-                if (!orderNum.OrderNumber.Equals(orderNumber))
+                var platformContent = originalQueue.Dequeue();
+                if (!platformContent.OrderNumber.Equals(orderNumber))
                 {
-                    originalQueue.Enqueue(orderNum);
+                    originalQueue.Enqueue(platformContent);
                 }
             }
         }

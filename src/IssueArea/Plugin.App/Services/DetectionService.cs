@@ -70,12 +70,7 @@ namespace Plugin.App.Services
         
         private List<IPAddress> GetAvailablePlatforms(List<IPAddress> availableIPs)
         {
-            return availableIPs.Where((ip) =>
-                {
-                    var type = _communicationService.GetPlatformInfo(ip, false);
-
-                    return type != null;
-                }).ToList();
+            return availableIPs.Where((ip) => _communicationService.GetPlatformInfo(ip, false) != null).ToList();
         }
         
         private async Task<List<string>> GetAvailableIpList()

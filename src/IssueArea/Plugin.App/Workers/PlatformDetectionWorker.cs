@@ -18,7 +18,7 @@ namespace Plugin.App.Workers
         private readonly BaseConfigurationService<IssueAreaConfig> _configurationService;
 
         public PlatformDetectionWorker(ILogger logger, IDetectionService detectionService, BaseConfigurationService<IssueAreaConfig> configurationService) :
-            base("RefreshPlatformsWorker", TimeSpan.FromMinutes(3), false, logger)
+            base("PlatformDetectionWorker", TimeSpan.FromMinutes(3), false, logger)
         {
             _logger = logger;
             _detectionService = detectionService;
