@@ -54,4 +54,4 @@ namespace Plugin.App.EventHandlers
             GC.SuppressFinalize(this);
         }
     }
-    }
+}

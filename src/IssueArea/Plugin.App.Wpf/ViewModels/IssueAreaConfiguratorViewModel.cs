@@ -85,7 +85,7 @@ namespace Plugin.App.Wpf.ViewModels
 
             FindAvailableIpsCommand = ReactiveCommand.CreateFromObservable(FindAvailableIps);
             
-            var disposables = new CompositeDisposable
+            _disposables = new CompositeDisposable
             {
                 LoadConfigCommand.ThrownExceptions
                     .Subscribe(ex => { _logger.Error(ex, ex.Message); }),
@@ -98,7 +98,6 @@ namespace Plugin.App.Wpf.ViewModels
                 FindAvailableIpsCommand.ThrownExceptions
                     .Subscribe(ex => { _logger.Error(ex, ex.Message); })
             };
-            _disposables = disposables;
             
             this.WhenValueChanged(x => x.AutoIpsEnabled)
                 .Subscribe(enabled =>

@@ -6,11 +6,6 @@ using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Security;
 using Serilog;
 using System;
-using System.Net.NetworkInformation;
-using System.Net.Sockets;
-using DynamicData;
-using Plugin.App.Models;
-using Plugin.Sdk.Services;
 
 namespace Plugin.App.Services
 {
